@@ -1,0 +1,8 @@
+namespace Evvinor.Plugin.BATPlugin
+{
+    public enum BATTabType
+    {
+        Message = 0,
+        Report = 1,
+    }
+}
