@@ -85,6 +85,7 @@ namespace Evvinor.Plugin.BATPlugin
                 if (worker != null)
                 {
                     // to repeat
+                    _eventAccept.Reset();
                     worker.RunWorkerAsync(); 
                 }
                 else
@@ -415,7 +416,6 @@ namespace Evvinor.Plugin.BATPlugin
                 return _result;
             }
             
-            _eventAccept.Reset();
             _eventAccept.WaitOne();
             
             listener.Stop();
@@ -444,6 +444,7 @@ namespace Evvinor.Plugin.BATPlugin
 
                 _plugin.ChangeTab(BATTabType.Message);
 
+                _eventAccept.Reset();
                 _bgWorker.RunWorkerAsync();
             }
         }
