@@ -132,9 +132,9 @@ namespace Evvinor.Plugin.BATPlugin
             { 
                 client = state.Listener.EndAcceptTcpClient(ar); 
             }
-            catch (ObjectDisposedException ode)
+            catch (Exception ex)
             { 
-                _errorMsg = "Cannot finish accepting client : " + ode.Message;
+                _errorMsg = "Cannot finish accepting client : " + ex.Message;
                 _eventAccept.Set();
 
                 return;	
